@@ -6,7 +6,6 @@ using TellaDor.Services;
 using TellaDor.Services.Audio;
 using UnityEngine;
 using Zenject;
-using VehicleFactory = TellaDor.Services.VehicleSoundsFactory;
 
 #endregion
 
@@ -47,9 +46,9 @@ public class VehicleAdditionalComponentsInstaller : MonoInstaller
     Container.Bind<ISceneAudioService>().To<SceneAudioService>().FromPrefab(settings.sceneAudio).AsSingle();
     Container.Bind<ISceneService>().To<SceneAudioService>().FromPrefab(settings.sceneAudio).AsSingle();
 
-    // VehicleSounds are built on demand from a GameObject and a bool, through VehicleFactory
+    // VehicleSounds are built on demand from a GameObject and a bool, through VehicleSoundsFactory
     // rather than straight from the container.
-    Container.BindIFactory<VehicleSounds, GameObject, bool>().FromFactory<VehicleFactory>();
+    Container.BindIFactory<VehicleSounds, GameObject, bool>().FromFactory<VehicleSoundsFactory>();
   }
 
   private void InstallLights()

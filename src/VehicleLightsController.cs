@@ -281,7 +281,7 @@ public class VehicleLightsController : UnityEngine.MonoBehaviour, IVehicleLights
         // Burst reuses the full beam lamps and shader property, but it is keyed and switched by
         // its own input action.
         lights.Add(LightID.LightBurst,
-            new VehicleLight(LightID.FullBeam, "_Beams", GlobalLightsMaterials,
+            new VehicleLight(LightID.LightBurst, "_Beams", GlobalLightsMaterials,
                 CreateTurnOnLightCondition(LightID.LightBurst.InputAction), SetLightBurst,
                 AllLightsOfType(LightID.FullBeam)));
         lights.Add(LightID.FrontFog,

@@ -198,5 +198,19 @@ namespace TellaDor.PlayMaker.Actions
                 nextEvent = eventError;
             }
         }
+
+        private void FillScheduledValues(System.Collections.Generic.Dictionary<string, string> exerciseConfig)
+        {
+            foreach (var value in exerciseConfig)
+                ContextService.SetVariableValue(value.Key, value.Value);
+        }
+
+        private void FillValuesFromTrainingManagerExercise(System.Collections.Generic.Dictionary<string, string> exerciseConfig, IExerciseTemplate exerciseTemplate)
+        {
+            // A parameter missing from the host's config takes its first value in the template.
+            foreach (var parameter in exerciseTemplate.Parameters)
+                ContextService.SetVariableValue(parameter.name,
+                    exerciseConfig.TryGetValue(parameter.name, out var value) ? value : parameter.values[0]);
+        }
     }
 }

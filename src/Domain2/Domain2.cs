@@ -1,0 +1,6 @@
+namespace Domain2
+{
+    public interface IExerciseResult
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TellaDor.Services.SceneryService
+{
+    public class BasicScenerySetting : ScriptableObject
+    {
+        public PhysicMaterial[] allowedGrounds;
+    }
+}
