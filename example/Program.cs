@@ -12,6 +12,10 @@ public static class Program
     {
         foreach (var root in new[] { "ST", "SIM" })
             Console.WriteLine($"job 16 VehicleAdditionalComponentsInstaller ({root}): {InstallerJob.Describe(new Scene(root))}");
+        ExerciseFlowJobs.Run();
+        InfractionJobs.Run();
+        LightsJobs.Run();
+        TrafficJobs.Run();
     }
 }
 

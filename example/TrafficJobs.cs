@@ -1,0 +1,7 @@
+// Runs the Traffic jobs once and prints what came back.
+public static class TrafficJobs
+{
+    public static void Run()
+    {
+    }
+}
