@@ -117,7 +117,7 @@ public static class LightsJobs
             $"; burst (267) fullBeam {r.Press(267, "fullBeam")} -> {r.Release(267, "fullBeam")}");
 
         P($"dynamics: brake input {r.Set(() => r.Car.Braking = true, "brake")}, none {r.Set(() => r.Car.Braking = false, "brake")}; " +
-          $"brake force front 0.04 {r.Set(() => r.Car.FrontBrake = 0.04f, "brake")}, rear 0.06 {r.Set(() => r.Car.RearBrake = 0.06f, "brake")}; " +
+          $"brake force front 0.05 {r.Set(() => r.Car.FrontBrake = 0.05, "brake")}, rear 0.06 {r.Set(() => r.Car.RearBrake = 0.06, "brake")}; " +
           $"gear -1 rearGear {r.Set(() => r.Car.GearValue = -1, "rearGear")}, gear 1 {r.Set(() => r.Car.GearValue = 1, "rearGear")}");
 
         string Blink(Action<int> input, int action) { input(action); Scene.Frames(1); return r.Trace(9, "leftBlinker", "rightBlinker"); }

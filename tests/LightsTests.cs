@@ -51,10 +51,10 @@ public class LightsTests
     [InlineData(true, false, false, 0, 0, "on")]
     [InlineData(true, true, false, 0, 0, "off")]
     [InlineData(false, false, true, 0, 0, "on")]
-    [InlineData(false, false, false, 0.04f, 0.04f, "off")]
-    [InlineData(false, false, false, 0.04f, 0.06f, "on")]
+    [InlineData(false, false, false, 0.05, 0.05, "off")]
+    [InlineData(false, false, false, 0.04, 0.06, "on")]
     [InlineData(false, false, false, 0.06f, 0, "on")]
-    public void BrakeLightsFollowInputOrForceAbove005(bool input, bool hidden, bool trailer, float front, float rear, string state)
+    public void BrakeLightsFollowInputOrForceAbove005(bool input, bool hidden, bool trailer, double front, double rear, string state)
     {
         var r = new Rig();
         Assert.Equal(state, r.Set(() =>

@@ -35,8 +35,8 @@ namespace VehicleDynamics
 
     public interface IVehicleBrakes
     {
-        float FrontBrake { get; }
-        float RearBrake { get; }
+        double FrontBrake { get; }
+        double RearBrake { get; }
     }
 
     public interface IIgnitionController

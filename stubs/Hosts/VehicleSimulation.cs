@@ -27,8 +27,8 @@ namespace Hosts
         public int Gear() => GearValue;
         public bool IsBraking() => Braking;
         public bool IsHiddenBrake() => HiddenBrake;
-        public float FrontBrake { get; set; }
-        public float RearBrake { get; set; }
+        public double FrontBrake { get; set; }
+        public double RearBrake { get; set; }
         public IgnitionState Status { get; set; } = IgnitionState.ignOff;
 
         public bool HasTrafficLight { get; set; }
