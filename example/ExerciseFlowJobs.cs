@@ -90,7 +90,7 @@ public static class ExerciseFlowJobs
     {
         eventSendToConfirmation = new FsmEvent("eventSendToConfirmation"), eventSendToConfiguration = new FsmEvent("eventSendToConfiguration"),
         eventError = new FsmEvent("eventError"), eventDownloadTMError = new FsmEvent("eventDownloadTMError"),
-        ExerciseMultivalueResponse = new FsmObject { Name = "multivalue" }, IsTeachingPlan = new FsmBool { Name = "teachingPlan" },
+        ExerciseMultivalueResponse = new FsmObject { Name = "multivalue" }, IsTeachingPlan = new FsmBool(),
         storeInteropResultsIn = new FsmObject { Name = "popup" }
     };
 

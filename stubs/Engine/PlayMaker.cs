@@ -64,8 +64,8 @@ namespace HutongGames.PlayMaker
 
     public class FsmEventTarget {}
     public class FsmObject { public string Name; public UnityEngine.Object Value; }
-    public class FsmBool { public string Name; public bool Value; }
-    public class FsmFloat { public string Name; public float Value; }
+    public class FsmBool { public bool Value; }
+    public class FsmFloat { public float Value; }
 
     public class ActionCategoryAttribute : Attribute { public ActionCategoryAttribute(string category) {} }
     public class TooltipAttribute : Attribute { public TooltipAttribute(string text) {} }

@@ -25,7 +25,7 @@ namespace Hosts
                 return;
             foreach (var h in handlers.ToArray())
                 if (h.pressed == pressed && h.action == action)
-                    h.handler(new InputEventData { Action = action });
+                    h.handler(new InputEventData());
         }
     }
 }

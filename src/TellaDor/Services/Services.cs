@@ -111,7 +111,6 @@ namespace TellaDor.Services
 
     public class InputEventData
     {
-        public int Action;
     }
 
     public interface IVehicleLightsController
