@@ -34,17 +34,12 @@ namespace UnityEngine
             }
         }
 
-        public static GameObject Instantiate(GameObject original) => Clone(original, original.name + "(Clone)");
-
-        static GameObject Clone(GameObject o, string name)
+        public static GameObject Instantiate(GameObject original)
         {
-            var g = new GameObject(name);
-            g.SetActive(o.activeSelf);
-            foreach (var c in o.components)
+            var g = new GameObject(original.name + "(Clone)");
+            foreach (var c in original.components)
                 if (c is not Transform)
                     g.Add(c.GetType());
-            foreach (var t in o.transform.children)
-                Clone(t.gameObject, t.name).transform.SetParent(g.transform);
             return g;
         }
     }
@@ -58,7 +53,7 @@ namespace UnityEngine
             transform = (Transform)Add(typeof(Transform));
         }
         public Transform transform { get; }
-        public bool activeSelf { get; private set; } = true;
+        bool activeSelf = true;
         internal bool active => activeSelf && (transform.parent is null || transform.parent.gameObject.active);
         public void SetActive(bool value) => activeSelf = value;
 

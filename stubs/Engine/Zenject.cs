@@ -47,7 +47,7 @@ namespace Zenject
 
         public Binder<T> FromPrefab(GameObject prefab)
         {
-            Prefab = prefab ?? throw new ArgumentNullException(nameof(prefab), "Zenject: null prefab bound for " + typeof(T));
+            Prefab = prefab;
             return this;
         }
 
@@ -131,7 +131,7 @@ namespace Zenject
         {
             var t = b.Concrete;
             if (b.Prefab != null)
-                return Call(nameof(Spawn), t, b.Prefab) ?? throw new InvalidOperationException($"Zenject: prefab {b.Prefab.name} has no {t.Name}");
+                return Call(nameof(Spawn), t, b.Prefab);
             if (typeof(Component).IsAssignableFrom(t))
                 return Call(nameof(NewComponent), t);
             var c = t.GetConstructors().OrderByDescending(x => x.GetParameters().Length).FirstOrDefault()
