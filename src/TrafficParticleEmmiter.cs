@@ -149,8 +149,9 @@ public class TrafficParticleEmmiter : MonoBehaviour, IInitializeInScene, IFinali
         {
             _emissionAuthorized = false;
             // Update returns early while emission is unauthorized, so the emitter must be switched
-            // off here or it would stay on.
-            _emitter.enabled = false;
+            // off here or it would stay on. Without a dust cloud there is no emitter to switch.
+            if (ObjectUtil.IsNotNull(_dustCloud))
+                _emitter.enabled = false;
         }
 
 

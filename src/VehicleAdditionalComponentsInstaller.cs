@@ -48,7 +48,7 @@ public class VehicleAdditionalComponentsInstaller : MonoInstaller
 
     // VehicleSounds are built on demand from a GameObject and a bool, through VehicleSoundsFactory
     // rather than straight from the container.
-    Container.BindIFactory<VehicleSounds, GameObject, bool>().FromFactory<VehicleSoundsFactory>();
+    Container.BindIFactory<GameObject, bool, VehicleSounds>().FromFactory<VehicleSoundsFactory>();
   }
 
   private void InstallLights()

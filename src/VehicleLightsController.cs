@@ -485,6 +485,7 @@ public class VehicleLightsController : UnityEngine.MonoBehaviour, IVehicleLights
         inputService.UnsubscribeButtonPressed(OnRotaryInputPressed, RotaryActionName);
         inputService.UnsubscribeButtonReleased(OnRotaryInputReleased, RotaryActionName);
         vehicleService.OnCompletedSpawn -= OnSpawn;
+        vehicleService.OnServiceReady -= InitializeLights;
     }
 
     private void OnDestroy()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using HutongGames.PlayMaker;
 using TellaDor.HUD;
 using TellaDor.PlayMaker.Actions;
@@ -160,6 +161,7 @@ public class ExerciseFlowTests
         Assert.Equal("Go", Scene.Sent(f));
         Assert.False(s.Interop.ExerciseRunning);
         Assert.Equal(running, s.Interop.LastResult == null);
+        Assert.Null(typeof(Hosts.InteropHost).GetField("OnInteropResult", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Interop));
     }
 
     [Theory]

@@ -51,9 +51,14 @@ public class TrafficTests
     [InlineData("Asphalt", true)]
     [InlineData("gravel", true)]
     [InlineData("Gravel", false)]
-    public void DestroysItselfOffGravelOrWithoutGraphics(string ground, bool graphics)
+    [InlineData("Gravel", false, TDaytime.NIGHT)]
+    public void DestroysItselfOffGravelOrWithoutGraphics(string ground, bool graphics, TDaytime t = TDaytime.DAY)
     {
-        var (e, ai, d) = TrafficJobs.Car(new Scene(ground: ground), graphics);
+        var s = new Scene(ground: ground);
+        var env = (SceneEnvironmentService)s.Resolve<IEnvironmentService>();
+        env.SetEnvironment(new EnvironmentConfiguration { CurrentDaytime = t });
+        var (e, ai, d) = TrafficJobs.Car(s, graphics);
+        env.SetEnvironment(new EnvironmentConfiguration { CurrentWeather = TWeather.RAIN });
         ai.CarSpeed = 30;
         Scene.Frames(1);
         Assert.True(e == null);

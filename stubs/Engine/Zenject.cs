@@ -60,7 +60,7 @@ namespace Zenject
         public void AsSingle() => Single = true;
     }
 
-    public class FactoryBinder<TContract, TParam1, TParam2>
+    public class FactoryBinder<TParam1, TParam2, TContract>
     {
         internal Binder B;
 
@@ -81,8 +81,8 @@ namespace Zenject
 
         public Binder<T> BindAllInterfaces<T>() => Add(new Binder<T> { Concrete = typeof(T) }, typeof(T).GetInterfaces());
 
-        public FactoryBinder<TContract, TParam1, TParam2> BindIFactory<TContract, TParam1, TParam2>() =>
-            new FactoryBinder<TContract, TParam1, TParam2> { B = Bind<IFactory<TParam1, TParam2, TContract>>() };
+        public FactoryBinder<TParam1, TParam2, TContract> BindIFactory<TParam1, TParam2, TContract>() =>
+            new FactoryBinder<TParam1, TParam2, TContract> { B = Bind<IFactory<TParam1, TParam2, TContract>>() };
 
         public T Resolve<T>() => (T)Resolve(typeof(T));
 

@@ -27,7 +27,7 @@ namespace TellaDor.PlayMaker.Actions
         {
             Debug.Log(logTag + " Executing Interop Operation: EndExerciseAction");
 
-            // The handler stays subscribed after a result, and a success or a failure both lead to
+            // The handler unsubscribes on the first result, and a success or a failure both lead to
             // EventContinue.
             InteropService.OnInteropResult += HandleOnInteropResult;
             ExerciseResult = null;
@@ -38,6 +38,7 @@ namespace TellaDor.PlayMaker.Actions
 
         private void HandleOnInteropResult(IInterOpResult result)
         {
+            InteropService.OnInteropResult -= HandleOnInteropResult;
             nextEvent = EventContinue;
         }
     }
