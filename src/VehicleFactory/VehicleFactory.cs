@@ -58,8 +58,7 @@ namespace VehicleFactory
     {
         public enum Id
         {
-            Car,
-            Truck
+            Car
         }
     }
 }

@@ -108,7 +108,6 @@ namespace UnityEngine
 
     public struct Vector3
     {
-        public float x, y, z;
         public static Vector3 zero => new Vector3();
     }
 
@@ -129,9 +128,7 @@ namespace UnityEngine
         public float GetFloat(string p) => floats.GetValueOrDefault(p);
     }
 
-    public class Renderer : Component {}
-
-    public class SkinnedMeshRenderer : Renderer
+    public class SkinnedMeshRenderer : Component
     {
         public Material[] sharedMaterials = {};
     }
@@ -175,7 +172,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time, deltaTime;
+        public static float time;
     }
 
     public class SerializeField : Attribute {}
@@ -194,7 +191,6 @@ namespace UnityEngine
 
         public static void Step(float deltaTime)
         {
-            Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             foreach (var m in live.ToArray())
             {
