@@ -32,9 +32,9 @@ public class TrafficVehiclePieceCollection : GlobalPieceCollection
         remainingPiecesToBeLoaded = new List<VehiclePiece>(allPieces.Values);
         this.onVehicleLoaded = onVehicleLoaded;
 
-        foreach (var pieceId in allPieces.Values)
+        foreach (var piece in allPieces.Values)
         {
-            pieceId.SetSpawnServiceAndLoad(gameObjectCreationService, OnPieceLoaded);
+            piece.SetSpawnServiceAndLoad(gameObjectCreationService, OnPieceLoaded);
         }
 
     }

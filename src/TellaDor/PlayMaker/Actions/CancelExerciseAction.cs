@@ -31,9 +31,7 @@ namespace TellaDor.PlayMaker.Actions
             // EventContinue.
             InteropService.OnInteropResult += HandleOnInteropResult;
             ExerciseResult = null;
-            // The null is cast so the call resolves to the EndExercise overload that takes an
-            // IExerciseResult.
-            InteropService.EndExercise((IExerciseResult) null);
+            InteropService.EndExercise(null);
         }
 
         private void HandleOnInteropResult(IInterOpResult result)

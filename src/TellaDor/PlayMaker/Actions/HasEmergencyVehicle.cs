@@ -55,15 +55,15 @@ namespace TellaDor.PlayMaker.Actions
             // The threshold is copied into the FSM variable, and the check compares against that
             // variable.
             distance.Value = thresholdDistance;
-            CheckLane();
+            CheckEmergencyVehicle();
         }
         
         public override void OnUpdate()
         {
-            CheckLane();
+            CheckEmergencyVehicle();
         }
         
-        private void CheckLane()
+        private void CheckEmergencyVehicle()
         {
             if (ObjectUtil.IsNotNull(vehiclePerception) 
                 && vehiclePerception.HasEmergencyVehicleBehind
