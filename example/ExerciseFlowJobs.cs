@@ -20,7 +20,7 @@ public static class ExerciseFlowJobs
         var login = new EditorLoginAction { SuccessEvent = new FsmEvent("SuccessEvent"), LoginResponse = new FsmObject { Name = "login" } };
         var fsm = Step(scene, login);
         var screen = (FreePracticeScreenData)login.LoginResponse.Value;
-        Console.WriteLine($"job 1 EditorLoginAction: {Scene.Sent(fsm)}; LoginResponse configuration keeps template \"A\": " +
+        Console.WriteLine($"EditorLoginAction: {Scene.Sent(fsm)}; LoginResponse configuration keeps template \"A\": " +
                           $"{ReferenceEquals(screen.ExerciseConfiguration.Template, scene.Configuration.ExerciseTemplatesDB["A"])}");
 
         var tmFile = Path.Combine(AppContext.BaseDirectory, "TrainingManager", "exercise.json");
@@ -36,7 +36,7 @@ public static class ExerciseFlowJobs
                 ? $"context ExerciseType={context.GetVariableValue<bool>("ExerciseType")} Weather={context.GetVariableValue<string>("Weather")} " +
                   $"Daytime={context.GetVariableValue<string>("Daytime")} Traffic={context.GetVariableValue<string>("Traffic")}"
                 : Popup(fsm.Variables.GetFsmObject("popup").Value);
-            Console.WriteLine($"job 2 ExerciseInfoAction (teaching plan, scheduled, {Path.GetFileName(path)}): {Scene.Sent(fsm)}; {stored}");
+            Console.WriteLine($"ExerciseInfoAction (teaching plan, scheduled, {Path.GetFileName(path)}): {Scene.Sent(fsm)}; {stored}");
         }
 
         for (var i = 0; i < 2; i++)
@@ -47,7 +47,7 @@ public static class ExerciseFlowJobs
                 StoreInteropResultsIn = new FsmObject { Name = "popup" }
             };
             fsm = Step(scene, begin);
-            Console.WriteLine($"job 3 BeginExerciseAction ({(i == 0 ? "none running" : "already running")}): {Scene.Sent(fsm)}; " +
+            Console.WriteLine($"BeginExerciseAction ({(i == 0 ? "none running" : "already running")}): {Scene.Sent(fsm)}; " +
                               (i == 0 ? $"context SessionBeginTime={context.GetVariableValue<string>("SessionBeginTime")}" : Popup(begin.StoreInteropResultsIn.Value)));
         }
 
@@ -57,7 +57,7 @@ public static class ExerciseFlowJobs
         result.EndPoints = -20;
         var resultVariable = new FsmObject { Name = "result", Value = result };
         fsm = Step(scene, new CalculateRatingAction { ExerciseResult = resultVariable });
-        Console.WriteLine($"job 6 CalculateRatingAction (ExerciseType true, goals 3 of 4, points 100 → -20): ExerciseCalification {result.ExerciseCalification}");
+        Console.WriteLine($"CalculateRatingAction (ExerciseType true, goals 3 of 4, points 100 → -20): ExerciseCalification {result.ExerciseCalification}");
 
         for (var i = 0; i < 2; i++)
         {
@@ -67,12 +67,12 @@ public static class ExerciseFlowJobs
                 storeInteropResultsIn = new FsmObject { Name = "popup" }, ExerciseResult = resultVariable
             };
             fsm = Step(scene, end);
-            Console.WriteLine($"job 4 EndExerciseAction ({(i == 0 ? "running" : "none running")}): {Scene.Sent(fsm)}; " +
+            Console.WriteLine($"EndExerciseAction ({(i == 0 ? "running" : "none running")}): {Scene.Sent(fsm)}; " +
                               (i == 0 ? $"host kept the result, mark {((ExerciseResult)scene.Interop.LastResult).ExerciseCalification}" : Popup(end.storeInteropResultsIn.Value)));
         }
 
         fsm = Step(scene, new CancelExerciseAction { EventContinue = new FsmEvent("EventContinue") });
-        Console.WriteLine($"job 5 CancelExerciseAction (none running, host fails): {Scene.Sent(fsm)}");
+        Console.WriteLine($"CancelExerciseAction (none running, host fails): {Scene.Sent(fsm)}");
 
         var exit = UnityEngine.ScriptableObject.CreateInstance<ExerciseResultConfiguration>();
         exit.ExerciseExitCause = ExecutionExitCause.EXERCISE_DONE;
@@ -83,7 +83,7 @@ public static class ExerciseFlowJobs
         };
         fsm = Step(scene, compare);
         compare.Equal = compare.Different = null;
-        Console.WriteLine($"job 7 ExecutionExitCompareAction (EXERCISE_DONE vs EXERCISE_DONE): {Scene.Sent(fsm)}; ErrorCheck without events: {compare.ErrorCheck()}");
+        Console.WriteLine($"ExecutionExitCompareAction (EXERCISE_DONE vs EXERCISE_DONE): {Scene.Sent(fsm)}; ErrorCheck without events: {compare.ErrorCheck()}");
     }
 
     private static ExerciseInfoAction ExerciseInfo() => new ExerciseInfoAction

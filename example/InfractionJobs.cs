@@ -20,26 +20,26 @@ public static class InfractionJobs
         var near = Fire(emergency, c => { c.HasEmergencyVehicleBehind = true; c.EmergencyVehicleDistance = 150; });
         var far = Fire(new HasEmergencyVehicle { sendEvent = new FsmEvent("EmergencyVehicle"), distance = new FsmFloat() },
             c => { c.HasEmergencyVehicleBehind = true; c.EmergencyVehicleDistance = 250; });
-        Console.WriteLine($"job 8 HasEmergencyVehicle: threshold 0 -> distance {emergency.distance.Value}; behind at 150: {near}; at 250: {far}");
+        Console.WriteLine($"HasEmergencyVehicle: threshold 0 -> distance {emergency.distance.Value}; behind at 150: {near}; at 250: {far}");
 
-        Console.WriteLine("job 9 HasRedTrafficLight: " + string.Join("; ", Array.ConvertAll(
+        Console.WriteLine("HasRedTrafficLight: " + string.Join("; ", Array.ConvertAll(
             new[] { (Red, Seen), (Yellow, Seen), (Green, Seen), (Red, Passed) },
             l => $"{l.Item1} {l.Item2}: " + Fire(new HasRedTrafficLight { sendEvent = new FsmEvent("RedTrafficLight") },
                 c => { c.HasTrafficLight = true; c.TrafficLightColor = l.Item1; c.CurrentTrafficLightStatus = l.Item2; }))));
 
-        Console.WriteLine("job 10 HasStop: " + string.Join("; ", Array.ConvertAll(new[] { Seen, PrioritySignalStimulus.IntersectionStatus.None },
+        Console.WriteLine("HasStop: " + string.Join("; ", Array.ConvertAll(new[] { Seen, PrioritySignalStimulus.IntersectionStatus.None },
             s => $"stop {s}: " + Fire(new HasStop { sendEvent = new FsmEvent("Stop") }, c => { c.HasStop = true; c.CurrentStopStatus = s; }))));
 
-        Console.WriteLine("job 11 StepOnReservedNode: on a reserved node: " +
+        Console.WriteLine("StepOnReservedNode: on a reserved node: " +
             Fire(new StepOnReservedNode { sendInfractionEvent = new FsmEvent("ReservedNode") }, c => c.HasSteppedOnReservedNode = true));
-        Console.WriteLine("job 12 StepOnReservedNodeForPedestrian: on a crossing: " +
+        Console.WriteLine("StepOnReservedNodeForPedestrian: on a crossing: " +
             Fire(new StepOnReservedNodeForPedestrian { sendInfractionEvent = new FsmEvent("PedestrianCrossing") }, c => c.HasSteppedOnPedestrianCrossing = true));
-        Console.WriteLine("job 13 UsingCorrectLane: in the correct lane: " +
+        Console.WriteLine("UsingCorrectLane: in the correct lane: " +
             Fire(new UsingCorrectLane { sendEvent = new FsmEvent("CorrectLane") }, c => c.IsInCorrectLane = true));
-        Console.WriteLine("job 14 UsingLaneReserved: not in the correct lane: " +
+        Console.WriteLine("UsingLaneReserved: not in the correct lane: " +
             Fire(new UsingLaneReserved { sendEvent = new FsmEvent("LaneReserved") }, c => c.IsInCorrectLane = false));
 
-        Console.WriteLine("job 15 Infraction: " + string.Join("; ", Array.ConvertAll(new[] { true, false }, flag =>
+        Console.WriteLine("Infraction: " + string.Join("; ", Array.ConvertAll(new[] { true, false }, flag =>
         {
             var owner = new GameObject("Car");
             var infractions = owner.AddComponent<InfractionFSM>();

@@ -97,7 +97,7 @@ public static class LightsJobs
         }
     }
 
-    static void P(string s) => Console.WriteLine("job 17 VehicleLightsController " + s);
+    static void P(string s) => Console.WriteLine("VehicleLightsController " + s);
 
     public static void Run()
     {
@@ -134,7 +134,7 @@ public static class LightsJobs
 
         string Names(IEnumerable<Material> m) => string.Join(", ", m.Select(x => x?.name ?? "null"));
         string Of(VehicleLightsDescriptor d) => d.Vehicle.name + " of " + d.Vehicle.transform.parent.name;
-        Console.WriteLine($"job 18 VehicleLightsDescriptor: LightsMaterial [{Names(r.Lights.LightsMaterial)}] from " +
+        Console.WriteLine($"VehicleLightsDescriptor: LightsMaterial [{Names(r.Lights.LightsMaterial)}] from " +
           $"[{Names(r.Lights.Vehicle.mainSkinnedMesh.sharedMaterials)}] named [Lamps, Glass]; Vehicle {Of(r.Lights)}, trailer's {Of(r.TrailerLights)}");
     }
 }

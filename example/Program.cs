@@ -11,7 +11,7 @@ public static class Program
     public static void Main()
     {
         foreach (var root in new[] { "ST", "SIM" })
-            Console.WriteLine($"job 16 VehicleAdditionalComponentsInstaller ({root}): {InstallerJob.Describe(new Scene(root))}");
+            Console.WriteLine($"VehicleAdditionalComponentsInstaller ({root}): {InstallerJob.Describe(new Scene(root))}");
         ExerciseFlowJobs.Run();
         InfractionJobs.Run();
         LightsJobs.Run();

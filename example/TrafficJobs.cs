@@ -18,7 +18,7 @@ public static class TrafficJobs
         {
             ai.CarSpeed = speed;
             Scene.Frames(1);
-            Console.WriteLine($"job 19 TrafficParticleEmmiter (Gravel, {when}, speed {speed}): emission {dust.emission.enabled}, startSpeed {dust.startSpeed}");
+            Console.WriteLine($"TrafficParticleEmmiter (Gravel, {when}, speed {speed}): emission {dust.emission.enabled}, startSpeed {dust.startSpeed}");
         }
         foreach (var speed in new[] { 3f, 5f, 30f, 60f })
             Show("DAY SUNNY", speed);
@@ -29,16 +29,16 @@ public static class TrafficJobs
         var (other, otherAi, otherDust) = Car(new Scene(ground: "Asphalt"));
         otherAi.CarSpeed = 30;
         Scene.Frames(1);
-        Console.WriteLine($"job 19 TrafficParticleEmmiter (Asphalt, speed 30): destroyed {other == null}, emission {otherDust.emission.enabled}");
+        Console.WriteLine($"TrafficParticleEmmiter (Asphalt, speed 30): destroyed {other == null}, emission {otherDust.emission.enabled}");
 
         var pieces = new TrafficPieces(Piece("Root"), Piece("Physics"), Piece("Model"));
         var all = new[] { pieces.RootPrefab, pieces.PhysicsPrefab, pieces.Model3DPrefab };
         var calls = 0;
         pieces.Setup(scene.Resolve<IGameObjectCreationService>(), loaded =>
-            Console.WriteLine($"job 20 TrafficVehiclePieceCollection: callback {++calls} with {all.Count(p => p.Spawned)}/3 pieces loaded, same collection {loaded == pieces}"));
-        Console.WriteLine($"job 20 TrafficVehiclePieceCollection: after Setup callbacks {calls}, spawned [{string.Join(", ", all.Select(p => p.Spawned.name))}]");
+            Console.WriteLine($"TrafficVehiclePieceCollection: callback {++calls} with {all.Count(p => p.Spawned)}/3 pieces loaded, same collection {loaded == pieces}"));
+        Console.WriteLine($"TrafficVehiclePieceCollection: after Setup callbacks {calls}, spawned [{string.Join(", ", all.Select(p => p.Spawned.name))}]");
         pieces.Dispose();
-        Console.WriteLine($"job 20 TrafficVehiclePieceCollection: after Dispose spawned alive [{string.Join(", ", all.Select(p => (bool)p.Spawned))}], pieces alive [{string.Join(", ", all.Select(p => (bool)p))}]");
+        Console.WriteLine($"TrafficVehiclePieceCollection: after Dispose spawned alive [{string.Join(", ", all.Select(p => (bool)p.Spawned))}], pieces alive [{string.Join(", ", all.Select(p => (bool)p))}]");
     }
 
     /// A traffic car (maxSpeed 60) with a graphics child holding a dust cloud (startSpeed 2) and the emitter, injected and initialized in the scene.
